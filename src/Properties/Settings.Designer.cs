@@ -12,5 +12,53 @@ namespace DiversityImageInspector.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool CheckBoxQRcode {
+            get {
+                return ((bool)(this["CheckBoxQRcode"]));
+            }
+            set {
+                this["CheckBoxQRcode"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool CheckBoxQRcodeCreate {
+            get {
+                return ((bool)(this["CheckBoxQRcodeCreate"]));
+            }
+            set {
+                this["CheckBoxQRcodeCreate"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool CheckBoxRename {
+            get {
+                return ((bool)(this["CheckBoxRename"]));
+            }
+            set {
+                this["CheckBoxRename"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string TextBoxAccessionNumber {
+            get {
+                return ((string)(this["TextBoxAccessionNumber"]));
+            }
+            set {
+                this["TextBoxAccessionNumber"] = value;
+            }
+        }
     }
 }
