@@ -372,13 +372,15 @@ namespace DiversityImageInspector
                     }
                     else if (this.m_AccessionNumberIndexStart > -1)
                     {
-                        // The running number replaces the same number of characters at the end of
-                        // the text: "ABC0042" stays "ABC0042" for this file and becomes "ABC0043"
-                        // for the next. Assigning Text raises TextChanged, which parses the new
-                        // text back into m_AccessionNumberIndexStart before the increment below.
+                        // The running number replaces the digits at the end of the text and keeps
+                        // their leading zeros: "ABC0042" stays "ABC0042" for this file and becomes
+                        // "ABC0043" for the next, and "ABC99" is followed by "ABC100". Assigning
+                        // Text raises TextChanged, which parses the new text back into
+                        // m_AccessionNumberIndexStart before the increment below.
                         var strIndex = this.m_AccessionNumberIndexStart.ToString();
                         this.textBoxAccessionNumber.Text = accessionNumber =
-                            accessionNumber.Substring(0, accessionNumber.Length - strIndex.Length) + strIndex;
+                            accessionNumber.Substring(0, accessionNumber.Length
+                                - Math.Min(strIndex.Length, this.m_AccessionNumberIndexLength)) + strIndex;
                         // Only advanced when a file is actually processed, so a stopped run
                         // resumes from the next unused number.
                         this.m_AccessionNumberIndexStart++;
