@@ -102,12 +102,12 @@ namespace DiversityImageInspector
         }
 
         /// <summary>
-        /// Settings are saved from the finalizer, so they are written only when the window object
-        /// is finalized.
+        /// Settings are saved when the window is closed.
         /// </summary>
-        ~MainWindow()
+        protected override void OnClosed(EventArgs e)
         {
             this.SaveSettings();
+            base.OnClosed(e);
         }
 
         #endregion
@@ -188,8 +188,9 @@ namespace DiversityImageInspector
 				MessageBox.Show("Configuration file not found!", "WARNING");
 			}
             // Each file is shown red while it is being processed and blue once done. The results
-            // text gets one block per file, separated by an empty line.
-            foreach (ListBoxItem listboxItem in this.listBoxFiles.Items)
+            // text gets one block per file, separated by an empty line. The loop runs over a copy
+            // of the list, as DoEvents lets the user load or clear files meanwhile.
+            foreach (ListBoxItem listboxItem in new System.Collections.ArrayList(this.listBoxFiles.Items))
             {
                 var uuid = string.Empty;
                 var accessionNumber = string.Empty;
@@ -467,30 +468,37 @@ namespace DiversityImageInspector
 
             #endregion
 
-            var outList = this.WriteTabSepFile(this.textBlockBarcode.Text);
-            if(outList != null)
-			{
-                using (TextWriter txtWriter1 = new StreamWriter(strFilenameSave1))
-                {
-                    var textOut = string.Empty;
-                    foreach (var lineList in outList)
-					{
-                        foreach (var itemList in lineList)
+            try
+            {
+                var outList = this.WriteTabSepFile(this.textBlockBarcode.Text);
+                if(outList != null)
+				{
+                    using (TextWriter txtWriter1 = new StreamWriter(strFilenameSave1))
+                    {
+                        var textOut = string.Empty;
+                        foreach (var lineList in outList)
 						{
-                            textOut += itemList + StrTAB;
+                            foreach (var itemList in lineList)
+							{
+                                textOut += itemList + StrTAB;
+							}
+                            textOut += StrCR;
 						}
-                        textOut += StrCR;
-					}
-                    // Drops the trailing line break so WriteLine does not leave an empty last
-                    // line.
-                    textOut = textOut.TrimEnd(this.charSeparators1);
-                    txtWriter1.WriteLine(textOut);
+                        // Drops the trailing line break so WriteLine does not leave an empty last
+                        // line.
+                        textOut = textOut.TrimEnd(this.charSeparators1);
+                        txtWriter1.WriteLine(textOut);
+                    }
+                }
+
+                using (TextWriter txtWriter2 = new StreamWriter(strFilenameSave2))
+                {
+                    txtWriter2.WriteLine(this.textBlockBarcode.Text);
                 }
             }
-
-            using (TextWriter txtWriter2 = new StreamWriter(strFilenameSave2))
+            catch (Exception exc)
             {
-                txtWriter2.WriteLine(this.textBlockBarcode.Text);
+                MessageBox.Show("ERROR - " + exc.Message);
             }
         }
 
@@ -880,6 +888,7 @@ namespace DiversityImageInspector
         /// <summary>
         /// Rename the original imported image file with the scanned BLANK ID
         /// </summary>
+        /// <returns>the new file name, or an empty string if the file was not renamed</returns>
         private string RenameOriginalFile(string path, string strBarcode)
         {
             string strRet = string.Empty;
@@ -914,6 +923,7 @@ namespace DiversityImageInspector
             }
             catch (Exception exc)
             {
+                strRet = string.Empty;
                 MessageBox.Show("ERROR - " + exc.Message);
             }
 
@@ -975,9 +985,13 @@ namespace DiversityImageInspector
             }
             catch
             { }
-            // Only part counts of 2, 3 or 4 set values. Any other count leaves deg, min and sec at
-            // zero and the result is 0.
+            // Only part counts of 2, 3 or 4 are a coordinate. Any other count, such as the single
+            // word of a reference tag ("North"), returns ConvertError.
             var lineParts = line.Split(this.stringSeparators2, StringSplitOptions.RemoveEmptyEntries);
+            if (lineParts.Length < 2 || lineParts.Length > 4)
+            {
+                return retValue;
+            }
             try
             {
                 if (lineParts.Length == 4)
@@ -1005,6 +1019,9 @@ namespace DiversityImageInspector
                     {
                         sign = -1;
                     }
+                    // Without a hemisphere letter, as the plain EXIF GPS tag prints it, the third
+                    // part is the seconds.
+                    double.TryParse(lineParts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out sec);
                 }
             }
             catch
