@@ -167,8 +167,4 @@ namespace DiversityImageInspector
         }
 
     }
-
-    public partial class App : Application
-    {
-    }
 }

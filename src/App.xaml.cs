@@ -1,0 +1,7 @@
+using System.Windows;
+namespace DiversityImageInspector
+{
+    public partial class App : Application
+    {
+    }
+}
