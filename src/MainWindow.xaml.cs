@@ -60,11 +60,11 @@ namespace DiversityImageInspector
         private string m_HelpFile = string.Empty;
         private Process m_HelpProcess = null;
 
-        private string[] stringSeparators1 = new string[] { StrCR };
+        private string[] lineSeparators = new string[] { StrCR };
 
-        private string[] stringSeparators2 = new string[] { "deg", "°", "'", "\"", " " };
-        private char[] charSeparators1 = new char[] { '\r', '\n' };
-        private char[] charSeparators2 = new char[] { ' ' };
+        private string[] coordinateSeparators = new string[] { "deg", "°", "'", "\"", " " };
+        private char[] lineBreakChars = new char[] { '\r', '\n' };
+        private char[] spaceChars = new char[] { ' ' };
         #endregion
 
         #region constructors, destructors
@@ -205,7 +205,7 @@ namespace DiversityImageInspector
 
                 #region exif tags
                 var strExifData = this.ReadExifData();
-                var strExifDataLines = strExifData.Split(stringSeparators1, StringSplitOptions.RemoveEmptyEntries);
+                var strExifDataLines = strExifData.Split(lineSeparators, StringSplitOptions.RemoveEmptyEntries);
                 bool found = false;
                 if (this.m_ExifTags != null)
                 {
@@ -307,7 +307,7 @@ namespace DiversityImageInspector
                     #region read barcode from original image
 
                     var result = this.ReadBarcodeFromImage();
-                    var resultLines = result.Split(stringSeparators1, StringSplitOptions.RemoveEmptyEntries);
+                    var resultLines = result.Split(lineSeparators, StringSplitOptions.RemoveEmptyEntries);
                     if (resultLines.Length > 0)
                     {
                         int index = 0;
@@ -486,7 +486,7 @@ namespace DiversityImageInspector
 						}
                         // Drops the trailing line break so WriteLine does not leave an empty last
                         // line.
-                        textOut = textOut.TrimEnd(this.charSeparators1);
+                        textOut = textOut.TrimEnd(this.lineBreakChars);
                         txtWriter1.WriteLine(textOut);
                     }
                 }
@@ -534,7 +534,7 @@ namespace DiversityImageInspector
                 this.m_ExifToolArgs = "\"" + path + "\"";
 
                 var strExifData = this.ReadExifData();
-                var strExifDataLines = strExifData.Split(stringSeparators1, StringSplitOptions.RemoveEmptyEntries);
+                var strExifDataLines = strExifData.Split(lineSeparators, StringSplitOptions.RemoveEmptyEntries);
                 lstTags.Clear();
                 foreach (var strExifDataLine in strExifDataLines)
                 {
@@ -717,7 +717,7 @@ namespace DiversityImageInspector
                 using (TextReader txtReader = new StreamReader(path))
                 {
                     string text = txtReader.ReadToEnd();
-                    this.m_ExifTags = text.Split(stringSeparators1, StringSplitOptions.RemoveEmptyEntries);
+                    this.m_ExifTags = text.Split(lineSeparators, StringSplitOptions.RemoveEmptyEntries);
                 }
             }
             catch(Exception )
@@ -822,12 +822,12 @@ namespace DiversityImageInspector
 		/// </summary>
 		private List<string[]> WriteTabSepFile(string text)
         {
-            var headlines = text.Split(stringSeparators1, StringSplitOptions.RemoveEmptyEntries);
+            var headlines = text.Split(lineSeparators, StringSplitOptions.RemoveEmptyEntries);
             var headers = new List<string>();
             foreach (var headlinesLine in headlines)
             {
                 string head = headlinesLine.Substring(0, 32);
-                head = head.TrimEnd(this.charSeparators2);
+                head = head.TrimEnd(this.spaceChars);
                 if (!headers.Contains(head))
                     headers.Add(head);
             }
@@ -854,7 +854,7 @@ namespace DiversityImageInspector
             foreach (var headlinesLine in headlines)
             {
                 var head = headlinesLine.Substring(0, 32);
-                head = head.TrimEnd(this.charSeparators2);
+                head = head.TrimEnd(this.spaceChars);
                 // The value starts after the 34-character name and separator (see StrTagTemplate).
                 // Every non-empty line must be at least that long.
                 var value = headlinesLine.Substring(34);
@@ -987,7 +987,7 @@ namespace DiversityImageInspector
             { }
             // Only part counts of 2, 3 or 4 are a coordinate. Any other count, such as the single
             // word of a reference tag ("North"), returns ConvertError.
-            var lineParts = line.Split(this.stringSeparators2, StringSplitOptions.RemoveEmptyEntries);
+            var lineParts = line.Split(this.coordinateSeparators, StringSplitOptions.RemoveEmptyEntries);
             if (lineParts.Length < 2 || lineParts.Length > 4)
             {
                 return retValue;

@@ -19,8 +19,6 @@ namespace DiversityImageInspector
 
         private string m_ConfigPath = String.Empty;
 
-        char[] CharCR = { '\r', '\n' };
-
         String m_HelpFile = String.Empty;
 
         /// <summary>
