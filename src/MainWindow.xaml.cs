@@ -26,7 +26,7 @@ namespace DiversityImageInspector
         private const string StrUnderline = "_";
         /// <summary>
         /// The 32 spaces plus ": " give 34 characters, and every result line is padded to that
-        /// width. WriteTabSepFile reads the name from the first 32 characters and the value from
+        /// width. GetTabSepRows reads the name from the first 32 characters and the value from
         /// character 34 onwards, so the two must change together. A tag name used for padding must
         /// not be longer than this template.
         /// </summary>
@@ -470,7 +470,7 @@ namespace DiversityImageInspector
 
             try
             {
-                var outList = this.WriteTabSepFile(this.textBlockBarcode.Text);
+                var outList = this.GetTabSepRows(this.textBlockBarcode.Text);
                 if(outList != null)
 				{
                     using (TextWriter txtWriter1 = new StreamWriter(strFilenameSave1))
@@ -820,13 +820,13 @@ namespace DiversityImageInspector
 		/// appears again, which for this output is "Import File Name" at the start of each image.
 		/// Returns null when the text has no lines.
 		/// </summary>
-		private List<string[]> WriteTabSepFile(string text)
+		private List<string[]> GetTabSepRows(string text)
         {
-            var headlines = text.Split(lineSeparators, StringSplitOptions.RemoveEmptyEntries);
+            var textLines = text.Split(lineSeparators, StringSplitOptions.RemoveEmptyEntries);
             var headers = new List<string>();
-            foreach (var headlinesLine in headlines)
+            foreach (var textLine in textLines)
             {
-                string head = headlinesLine.Substring(0, 32);
+                string head = textLine.Substring(0, 32);
                 head = head.TrimEnd(this.spaceChars);
                 if (!headers.Contains(head))
                     headers.Add(head);
@@ -840,24 +840,23 @@ namespace DiversityImageInspector
             var lstRet = new List<string[]>();
 
             var headLine = new string[nrCols];
+            int pos = 0;
+            foreach (var head in headers)
             {
-                int pos = 0;
-                foreach (var head in headers)
-                {
-                    headLine[pos++] = head;
-                }
-                lstRet.Add(headLine);
+                headLine[pos++] = head;
+            }
+            lstRet.Add(headLine);
 
             var line = new string[nrCols];
             string head0 = headLine[0];
             bool first = true;
-            foreach (var headlinesLine in headlines)
+            foreach (var textLine in textLines)
             {
-                var head = headlinesLine.Substring(0, 32);
+                var head = textLine.Substring(0, 32);
                 head = head.TrimEnd(this.spaceChars);
                 // The value starts after the 34-character name and separator (see StrTagTemplate).
                 // Every non-empty line must be at least that long.
-                var value = headlinesLine.Substring(34);
+                var value = textLine.Substring(StrTagTemplate.Length);
                 if (!first && head == head0)
                 {
                     lstRet.Add(line);
@@ -876,13 +875,9 @@ namespace DiversityImageInspector
                 }
                     
             }
-                // Adds the last row, which has no following header line to close it.
-                lstRet.Add(line);
-                return lstRet;
-            }
-
-
-            
+            // Adds the last row, which has no following header line to close it.
+            lstRet.Add(line);
+            return lstRet;
         }
 
         /// <summary>
