@@ -74,7 +74,7 @@ namespace DiversityImageInspector
             this.InitializeComponent();
 
             #region set window title (with version)
-            var version = (System.Reflection.Assembly.GetExecutingAssembly().GetName().Version).ToString();
+            var version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
             Title = Title + " " + version.Substring(0, version.Length - 2);
             #endregion
 
@@ -136,9 +136,9 @@ namespace DiversityImageInspector
                     {
 
 
-                        var lvItem = new ListBoxItem();
-                        lvItem.Content = path;
-                        this.listBoxFiles.Items.Add(lvItem);
+                        var listboxItem = new ListBoxItem();
+                        listboxItem.Content = path;
+                        this.listBoxFiles.Items.Add(listboxItem);
                     }
                 }
 
@@ -297,7 +297,7 @@ namespace DiversityImageInspector
                 }
                 #endregion
 
-                var strDates = string.Empty;
+                var strUuidLines = string.Empty;
                 #region QR code
                 if (this.m_CheckBoxQRcode)
                 {
@@ -322,8 +322,8 @@ namespace DiversityImageInspector
                                 if (positionIndex > -1)
                                 {
                                     var strField = "UUID " + (++index).ToString();
-                                    strDates += strField + StrTagTemplate.Substring(strField.Length);
-                                    strDates += resultLine.Substring(positionIndex + 1) + StrCR;
+                                    strUuidLines += strField + StrTagTemplate.Substring(strField.Length);
+                                    strUuidLines += resultLine.Substring(positionIndex + 1) + StrCR;
                                     if (uuid == string.Empty)
                                     {
                                         uuid = resultLine.Substring(positionIndex + 1);
@@ -336,7 +336,7 @@ namespace DiversityImageInspector
                     {
                         // No decoded code still yields one empty UUID row, keeping the row layout
                         // stable.
-                        strDates += "UUID 1                          : " + StrCR;
+                        strUuidLines += "UUID 1                          : " + StrCR;
                     }
                     #endregion
                 }
@@ -421,7 +421,7 @@ namespace DiversityImageInspector
                 {
                     this.textBlockBarcode.Text += renameName + StrCR;
                 }
-                this.textBlockBarcode.Text += strDates;
+                this.textBlockBarcode.Text += strUuidLines;
                 this.textBlockBarcode.Text += StrCR;
 
                 this.scrollViewerBarcode.ScrollToBottom();
